@@ -25,6 +25,7 @@ using AuthEntry = Torderel.Framework.Security.AuthorizationEntry;
 
 namespace De.Torderel.CPWS.Framework.Utils
 {
+    using Torderel = global::Torderel;
     public class NuKo
     {
         /// <summary>
