@@ -44,7 +44,10 @@ namespace De.Torderel.CPWS.Framework.Utils
       int idx1 = _pos;
 
       if (idx2 < 0)
+      {
+        _pos = _str.Length;
         return _str.Substring(idx1);
+      }
 
 
       int len = idx2 - idx1;

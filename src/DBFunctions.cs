@@ -1632,8 +1632,8 @@ namespace De.Torderel.CPWS.Framework.Utils
 		}
 
         /// <summary>
-        /// Primary-key columns are given as column indexes into dtTable; a null array means no
-        /// primary key.
+        /// Primary-key columns are given as column indexes into dtTable; a null array takes the
+        /// table's own primary key, if it has one.
         /// </summary>
         public Result CreateTable(string strTableName, DataTable dtTable, int[] iPrimaryKeys)
 		{
@@ -2659,7 +2659,7 @@ namespace De.Torderel.CPWS.Framework.Utils
                 dtSchema.Columns.Contains("AutoIncrementSeed") == true &&
                 dtSchema.Columns.Contains("AutoIncrementStep") == true &&
                 dtSchema.Columns.Contains("DefaultValue") == true &&
-                dtSchema.Columns.Contains("Ausdruck") == true &&
+                dtSchema.Columns.Contains("Expression") == true &&
                 dtSchema.Columns.Contains("ColumnMapping") == true &&
                 dtSchema.Columns.Contains("BaseTableNamespace") == true &&
                 dtSchema.Columns.Contains("BaseColumnNamespace") == true )

@@ -263,7 +263,7 @@ namespace De.Torderel.CPWS.Framework.Utils
             {
                 bool blnColIsPrimary;
 
-                blnColIsPrimary = false;
+                blnColIsPrimary = !blnPrimaryColumns && GetPrimaryKeys(dtColumns).Contains(drColumn["ColumnName"].ToString());
 
                 if (!dtColumns.Columns.Contains("IsHidden") || (bool)drColumn["IsHidden"] == false)
                 {
@@ -353,7 +353,7 @@ namespace De.Torderel.CPWS.Framework.Utils
             {
                 bool blnColIsPrimary;
 
-                blnColIsPrimary = false;
+                blnColIsPrimary = !blnPrimaryColumns && GetPrimaryKeys(dtColumns).Contains(drColumn["ColumnName"].ToString());
 
                 if (!dtColumns.Columns.Contains("IsHidden") || (bool)drColumn["IsHidden"] == false)
                 {
@@ -388,14 +388,14 @@ namespace De.Torderel.CPWS.Framework.Utils
             {
                 foreach (int index in primaryKeys)
                 {
-                    strPrimaryColumns = strPrimaryColumns + "[" + GetEscapedName(dtColumns.Rows[index]["ColumnName"].ToString()) + "], ";
+                    strPrimaryColumns = strPrimaryColumns + "[" + GetEscapedName(HelperRoutines.EnsurePrefix(strColPrefix, dtColumns.Rows[index]["ColumnName"].ToString())) + "], ";
                 }
             }
             else
             {
                 string strPKs;
 
-                strPKs = string.Join(", ", GetPrimaryKeys(dtColumns).Select(strPK => "[" + GetEscapedName(strPK) + "]"));
+                strPKs = string.Join(", ", GetPrimaryKeys(dtColumns).Select(strPK => "[" + GetEscapedName(HelperRoutines.EnsurePrefix(strColPrefix, strPK)) + "]"));
                 strPrimaryColumns += strPKs;
                 blnPrimaryColumns = strPKs.Length > 0;
             }
@@ -442,7 +442,7 @@ namespace De.Torderel.CPWS.Framework.Utils
             {
                 bool blnColIsPrimary;
 
-                blnColIsPrimary = false;
+                blnColIsPrimary = !blnPrimaryColumns && GetPrimaryKeys(dtColumns).Contains(drColumn["ColumnName"].ToString());
 
                 if (!dtColumns.Columns.Contains("IsHidden") || (bool)drColumn["IsHidden"] == false)
                 {
@@ -532,7 +532,7 @@ namespace De.Torderel.CPWS.Framework.Utils
             {
                 bool blnColIsPrimary;
 
-                blnColIsPrimary = false;
+                blnColIsPrimary = !blnPrimaryColumns && GetPrimaryKeys(dtColumns).Contains(drColumn["ColumnName"].ToString());
 
                 if (!dtColumns.Columns.Contains("IsHidden") || (bool)drColumn["IsHidden"] == false)
                 {
@@ -567,14 +567,14 @@ namespace De.Torderel.CPWS.Framework.Utils
             {
                 foreach (int index in primaryKeys)
                 {
-                    strPrimaryColumns = strPrimaryColumns + "[" + GetEscapedName(dtColumns.Rows[index]["ColumnName"].ToString()) + "], ";
+                    strPrimaryColumns = strPrimaryColumns + "[" + GetEscapedName(HelperRoutines.EnsurePrefix(strColPrefix, dtColumns.Rows[index]["ColumnName"].ToString())) + "], ";
                 }
             }
             else
             {
                 string strPKs;
 
-                strPKs = string.Join(", ", GetPrimaryKeys(dtColumns).Select(strPK => "[" + GetEscapedName(strPK) + "]"));
+                strPKs = string.Join(", ", GetPrimaryKeys(dtColumns).Select(strPK => "[" + GetEscapedName(HelperRoutines.EnsurePrefix(strColPrefix, strPK)) + "]"));
                 strPrimaryColumns += strPKs;
                 blnPrimaryColumns = strPKs.Length > 0;
             }
@@ -699,7 +699,7 @@ namespace De.Torderel.CPWS.Framework.Utils
 
                 foreach (DataColumn dc in dtTable.PrimaryKey)
                 {
-                    strSQL = strSQL + "[" + GetEscapedName(dc.ColumnName) + "],";
+                    strSQL = strSQL + "[" + GetEscapedName(HelperRoutines.EnsurePrefix(strColPrefix, dc.ColumnName)) + "],";
                 }
 
                 strSQL = strSQL.TrimEnd(new char[] { ',' }) + ")" + System.Environment.NewLine;
@@ -820,7 +820,7 @@ namespace De.Torderel.CPWS.Framework.Utils
 
                 foreach (DataColumn dc in dtTable.PrimaryKey)
                 {
-                    strSQL = strSQL + "[" + GetEscapedName(dc.ColumnName) + "],";
+                    strSQL = strSQL + "[" + GetEscapedName(HelperRoutines.EnsurePrefix(strColPrefix, dc.ColumnName)) + "],";
                 }
 
                 strSQL = strSQL.TrimEnd(new char[] { ',' }) + ")" + System.Environment.NewLine;
