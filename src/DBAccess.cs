@@ -373,7 +373,7 @@ namespace De.Torderel.CPWS.Framework.Utils
         {
             // If the database already exists, the try block does nothing and this initial Result
             // is returned unchanged.
-            Result ret = new Result(false, string.Empty);
+            Result ret = new Result(true, string.Empty);
             string dataPath = cfg.CurrentActiveDataDir;
             // The database always lands directly in the configuration's current data directory;
             // dbName is meant as a bare file name.
@@ -416,7 +416,7 @@ namespace De.Torderel.CPWS.Framework.Utils
 
         public static Result EnsureDatabase(ConfigDBNet configOfProgToEnsureDB, string strScriptFile, string strLogDir, string strDBName)
         {
-            Result ret = new Result(false, string.Empty);
+            Result ret = new Result(true, string.Empty);
             string dataPath = configOfProgToEnsureDB.CurrentActiveDataDir;
             try
             {

@@ -4,6 +4,7 @@ using System;
 using System.IO;
 using Torderel.CC.Interfaces;
 using Torderel.ConfigDB;
+using Torderel.Framework.Data;
 using Torderel.Framework.Security;
 using Torderel.Framework.Security.Authorization;
 using Torderel.Framework.WorkItemModel;
@@ -21,17 +22,22 @@ namespace De.Torderel.CPWS.Framework.Utils.Tests
         public readonly WorkItem WorkItem = new WorkItem();
         public readonly ConfigDBManager ConfigDB = new ConfigDBManager();
         public readonly SecurityManager Security = new SecurityManager();
+        public readonly ConfigComponent Framework;
         public readonly ConfigComponent Component;
 
         public TestHost()
         {
             Directory.CreateDirectory(Root);
-            AddComponent(ConfigDBCompSpec.GetCpwsFrameworkSpec().ComponentId, "Data");
+            Framework = AddComponent(ConfigDBCompSpec.GetCpwsFrameworkSpec().ComponentId, "Data");
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DBMakeCPWSFW.xml"), Path.Combine(Framework.ConfigPath, "DBMakeCPWSFW.xml"));
             Component = AddComponent(ComponentId, "Data");
             WorkItem.Services.Add<ICCManager>(new CCManager());
             WorkItem.Services.Add<IConfigDBManager>(ConfigDB);
             WorkItem.Services.Add<ISecurityManager>(Security);
             WorkItem.Services.Add<IAuthorizationService>(new AuthorizationService());
+            WorkItem.Services.Add<IConnectionManager>(new ConnectionManager(ConfigDB));
+            WorkItem.Services.Add<ISqlAdmin>(new SqlAdmin());
+            WorkItem.Services.Add<IDimitra>(new Dimitra());
             Globals.Init(WorkItem);
         }
 
@@ -53,6 +59,14 @@ namespace De.Torderel.CPWS.Framework.Utils.Tests
         public ConfigDBNet Config
         {
             get { return new ConfigDBNet(new ConfigDBCompSpec(ComponentId, "Data", "1.0")); }
+        }
+
+        /// <summary>Writes a setup tool script with one Sql element a batch; gives its path.</summary>
+        public static string WriteScript(string path, params string[] batches)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllText(path, "<Script><Sql>" + string.Join("</Sql><Sql>", batches) + "</Sql></Script>");
+            return path;
         }
 
         public void Dispose()
