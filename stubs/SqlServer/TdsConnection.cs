@@ -47,8 +47,10 @@ namespace Torderel.Framework.Data.SqlServerStandIn
                 {
                 }
             }
-            catch (IOException) { }
-            catch (ObjectDisposedException) { }
+            catch (Exception)
+            {
+                // A closed or broken connection, or a message this endpoint cannot read: the connection ends.
+            }
             finally
             {
                 if (_session != null)
@@ -80,7 +82,7 @@ namespace Torderel.Framework.Data.SqlServerStandIn
             }
             try
             {
-                if ((status & 0x18) != 0)
+                if ((status & 0x08) != 0)
                 {
                     // Reset connection (a pooled connection taken again): start a fresh session.
                     _session.Dispose();

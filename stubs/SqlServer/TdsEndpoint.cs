@@ -54,8 +54,15 @@ namespace Torderel.Framework.Data.SqlServerStandIn
         {
             while (true)
             {
-                TcpClient client = _listener.AcceptTcpClient();
-                new Thread(new TdsConnection(client).Run) { IsBackground = true, Name = "TDS connection" }.Start();
+                try
+                {
+                    TcpClient client = _listener.AcceptTcpClient();
+                    new Thread(new TdsConnection(client).Run) { IsBackground = true, Name = "TDS connection" }.Start();
+                }
+                catch (SocketException)
+                {
+                    // A connection that failed while being accepted; keep listening.
+                }
             }
         }
     }
