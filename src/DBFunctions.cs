@@ -1388,6 +1388,7 @@ namespace De.Torderel.CPWS.Framework.Utils
 
 			while ( sqlReader.Read() )
 			{
+				iBookMark = 0;
 				// GetChars copies at most the buffer length starting at character offset iBookMark
 				// and returns how many characters it actually copied.
 				long iDataSize = sqlReader.GetChars(iColIndex, iBookMark, chReadBuffer, 0, chReadBuffer.Length);
@@ -1767,11 +1768,11 @@ namespace De.Torderel.CPWS.Framework.Utils
 			Result OpResult = new Result(false, System.String.Empty);
 			try
 			{
-				// The three commands are created from bare text, with no parameters and no
-				// connection set on them.
-				daAdapter.UpdateCommand = new SqlCommand(strUpdate);
-				daAdapter.InsertCommand = new SqlCommand(strInsert);
-				daAdapter.DeleteCommand = new SqlCommand(strDelete);
+				// The three commands are created from bare text, with no parameters, on this
+				// instance's connection.
+				daAdapter.UpdateCommand = new SqlCommand(strUpdate, _con.Connection);
+				daAdapter.InsertCommand = new SqlCommand(strInsert, _con.Connection);
+				daAdapter.DeleteCommand = new SqlCommand(strDelete, _con.Connection);
 
 				// Only rows with pending changes in strDataTable are sent; unchanged rows produce
 				// no statement.

@@ -2522,8 +2522,8 @@ namespace De.Torderel.CPWS.Framework.Utils
         public static string GetSQLType(DataRow drSchemaRow)
         {
             int intColSize = -1;
-            int intNumPre = 0;
-            int intNumScale = 0;
+            int intNumPre = 18;
+            int intNumScale = 2;
 
             if ((drSchemaRow["ColumnSize"].ToString() != string.Empty) && (!int.TryParse(drSchemaRow["ColumnSize"].ToString(), out intColSize)))
             {

@@ -62,11 +62,8 @@ namespace Torderel.Framework.Data
 
         public string AddNew(string key, string databasePath, string user)
         {
-            if (_connections.ContainsKey(key))
-            {
-                throw new ArgumentException("Key '" + key + "' is already in use");
-            }
-            _connections.Add(key, new TorderelSqlConnection(this, databasePath, user));
+            // A key already in use is bound anew.
+            _connections[key] = new TorderelSqlConnection(this, databasePath, user);
             return key;
         }
 
