@@ -115,7 +115,7 @@ namespace De.Torderel.CPWS.Framework.Utils
 			this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
 			this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
 			this.AutoSize = true;
-			this.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
+			this.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowOnly;
 			this.ClientSize = new System.Drawing.Size(384, 162);
 			this.Controls.Add(this.flPanelContent);
 			this.Controls.Add(this.flpanButtons);

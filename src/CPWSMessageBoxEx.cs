@@ -33,6 +33,12 @@ namespace De.Torderel.CPWS.Framework.Utils
 		/// </summary>
 		Button _defButton;
 
+		/// <summary>
+		/// Gesetzt, wenn das Fenster selbst geschlossen wird (WM_CLOSE: Close-X, Alt+F4). Mono meldet auch
+		/// das Schließen über einen Button als UserClosing.
+		/// </summary>
+		bool _closedByWindow;
+
 		public CPWSMessageBoxEx()
 		{
 			InitializeComponent();
@@ -207,11 +213,21 @@ namespace De.Torderel.CPWS.Framework.Utils
 			// Closing through the window cross or Alt+F4 reports UserClosing with a result of
 			// Cancel, which is replaced with _DefaultResult: No in a Yes/No box, OK in an OK box.
 			// When the result already equals _DefaultResult nothing changes.
-			if (e.CloseReason == CloseReason.UserClosing && this.DialogResult != _DefaultResult)
+			if (e.CloseReason == CloseReason.UserClosing && _closedByWindow && this.DialogResult != _DefaultResult)
 			{
 				this.DialogResult = _DefaultResult;
 				this.Close();
 			}
+		}
+
+		protected override void WndProc(ref Message m)
+		{
+			// WM_CLOSE comes from the window cross or Alt+F4, never from a button.
+			if (m.Msg == 0x0010)
+			{
+				_closedByWindow = true;
+			}
+			base.WndProc(ref m);
 		}
 	}
 

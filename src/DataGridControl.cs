@@ -124,6 +124,9 @@ namespace De.Torderel.CPWS.Framework.Utils
         table.Columns.Add("#");
       }
 
+      // The handle comes first: Mono binds the grid anew when its handle is created, and the new
+      // columns lose the display index and sort mode set below.
+      IntPtr gridHandle = dataGridView.Handle;
       dataGridView.DataSource = table;
       if ((_gridEditMode & EditMode.modal) == EditMode.modal)
       {
