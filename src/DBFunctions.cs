@@ -1391,9 +1391,9 @@ namespace De.Torderel.CPWS.Framework.Utils
 				iBookMark = 0;
 				// GetChars copies at most the buffer length starting at character offset iBookMark
 				// and returns how many characters it actually copied.
-				long iDataSize = sqlReader.GetChars(iColIndex, iBookMark, chReadBuffer, 0, chReadBuffer.Length);
-				// A NULL or empty value returns 0 on the first read, so nothing is appended for
-				// that row.
+				long iDataSize = sqlReader.IsDBNull(iColIndex) ? 0 : sqlReader.GetChars(iColIndex, iBookMark, chReadBuffer, 0, chReadBuffer.Length);
+				// A NULL value is not read and an empty one returns 0 on the first read, so nothing
+				// is appended for that row.
 				while ( iDataSize > 0 )
 				{
 					iBookMark += iDataSize;			//Positionsmarke für den nächsten Lesevorgang setzen

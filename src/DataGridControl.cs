@@ -41,8 +41,8 @@ namespace De.Torderel.CPWS.Framework.Utils
     public EditMode GridEditMode
     {
       get { return _gridEditMode; }
-      // Setting the mode reapplies the grid flags at once, and the noSort part only reaches
-      // columns that exist at that moment.
+      // Setting the mode reapplies the grid flags at once; setupData applies them again, so the
+      // noSort part also reaches the columns that binding creates.
       set { _gridEditMode = value; setEditMode(); }
     }
     public event GridSelectionConfirmed SelectionSignalled;
@@ -128,6 +128,7 @@ namespace De.Torderel.CPWS.Framework.Utils
       // columns lose the display index and sort mode set below.
       IntPtr gridHandle = dataGridView.Handle;
       dataGridView.DataSource = table;
+      setEditMode();
       if ((_gridEditMode & EditMode.modal) == EditMode.modal)
       {
         setupRecNumbers();

@@ -80,10 +80,9 @@ namespace De.Torderel.CPWS.Framework.Utils.Tests
         [Fact]
         public void ViewNumbersTheRowsFirstAndNoSortKeepsTheirOrder()
         {
-            using (DataGridForm form = new DataGridForm(EditMode.modal))
+            using (DataGridForm form = new DataGridForm(EditMode.modal | EditMode.noSort))
             {
                 form.setupData(Table(12));
-                form.GridEditMode = EditMode.modal | EditMode.noSort;
                 Desktop.Run(() => form.ShowDialog(),
                     Desktop.Activate,
                     f =>

@@ -138,7 +138,7 @@ namespace De.Torderel.CPWS.Framework.Utils.Tests
                 Assert.Equal(new[] { "Anna", "Bernd", "Clara" }, db.GetResultColumn("SELECT [Name] FROM [Kunde] ORDER BY [Nr]"));
                 Assert.Equal(new[] { "2", "Bernd", "" }, db.GetResultRow("SELECT [Nr], [Name], [Betrag] FROM [Kunde] WHERE [Nr] = 2"));
                 Assert.Equal(7.25m, db.GetResultScalar("SELECT [Betrag] FROM [Kunde] WHERE [Nr] = 3"));
-                Assert.Equal(Lang + "kurz", db.GetBLOBString("SELECT [Notiz] FROM [Kunde] WHERE [Notiz] IS NOT NULL ORDER BY [Nr]"));
+                Assert.Equal(Lang + "kurz", db.GetBLOBString("SELECT [Notiz] FROM [Kunde] ORDER BY [Nr]"));
                 Assert.Equal(new[] { "Kunde" }, db.GetTableNames("dbo"));
 
                 DBFunctionsException failed = Assert.Throws<DBFunctionsException>(() => db.GetDataTable("SELECT * FROM [Fehlt]"));
