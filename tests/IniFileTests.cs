@@ -49,6 +49,16 @@ namespace De.Torderel.CPWS.Framework.Utils.Tests
         }
 
         [Fact]
+        public void UmlautsAreKeptAsOneAnsiByteACharacter()
+        {
+            Assert.True(IniFile.WriteIniStringValue("Übersicht", "Ort", "Köln", file).OpSucceeded);
+            Assert.Equal("Köln", IniFile.ReadIniStringValue("Übersicht", "Ort", file));
+            Assert.Equal("Ort=Köln", Joined(IniFile.ReadIniSection("Übersicht", file)));
+            Assert.Equal("Übersicht", Joined(new IniFile().ReadIniSectionNames(file)));
+            Assert.Equal("[Übersicht]\r\nOrt=Köln\r\n".Select(c => (byte)c), File.ReadAllBytes(file));
+        }
+
+        [Fact]
         public void MissingKeysAndSectionsReadAsNullMinusOneAndEmpty()
         {
             IniFile ini = new IniFile();

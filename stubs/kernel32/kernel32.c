@@ -3,7 +3,10 @@
  * WritePrivateProfileString, WritePrivateProfileSection, GetPrivateProfileString,
  * GetPrivateProfileInt, GetPrivateProfileSection and GetPrivateProfileSectionNames from
  * "kernel32"; the build compiles this file into libkernel32.so beside the assemblies, where Mono
- * finds it. Behaviour as on Windows, as far as IniFile relies on it: ANSI (char *) strings;
+ * finds it. Behaviour as on Windows, as far as IniFile relies on it: ANSI (char *) strings, the
+ * file holding one byte a character as in Windows-1252 (Mono hands strings over as UTF-8: the
+ * string parameters are turned into those bytes, other characters into '?', and the value that
+ * GetPrivateProfileString returns back into UTF-8; the section blocks are bytes of the file);
  * section and key names compare case-insensitively; a missing file reads as empty and the first
  * write creates it; a missing key gives the default; counts are characters copied, without the
  * final zero, cut to the buffer as Windows cuts them; sections and section names come as
@@ -87,6 +90,23 @@ static void load(Ini *ini, const char *path)
   fclose(f);
 }
 
+/* The UTF-8 string s as one byte a character: characters up to U+00FF as their byte, others as
+   '?'; NULL stays NULL. */
+static char *to_ansi(const char *s)
+{
+  char *r, *o;
+  unsigned char c;
+  unsigned long u;
+  int n;
+  if (!s) return NULL;
+  for (r = o = malloc(strlen(s) + 1); (c = (unsigned char)*s++) != 0; *o++ = u <= 0xFF ? (char)u : '?') {
+    n = c >= 0xF0 ? 3 : c >= 0xE0 ? 2 : c >= 0xC0 ? 1 : 0;
+    for (u = n ? c & (0x3F >> n) : c; n-- > 0 && (*s & 0xC0) == 0x80; ) u = u << 6 | (*s++ & 0x3F);
+  }
+  *o = 0;
+  return r;
+}
+
 /* Sets errno to the Win32 code for the C error e and returns FALSE. */
 static int fail(int e)
 {
@@ -163,7 +183,7 @@ static void set_key(Ini *ini, int s, const char *key, const char *value)
 
 /* A NULL key deletes the section, a NULL value the key; else the key is set, creating section
    and file as needed. */
-int WritePrivateProfileString(const char *sect, const char *key, const char *value, const char *path)
+static int write_string(const char *sect, const char *key, const char *value, const char *path)
 {
   Ini ini;
   int s, k, e;
@@ -180,17 +200,28 @@ int WritePrivateProfileString(const char *sect, const char *key, const char *val
   return save(&ini, path);
 }
 
+int WritePrivateProfileString(const char *sect, const char *key, const char *value, const char *path)
+{
+  char *s = to_ansi(sect), *k = to_ansi(key), *v = to_ansi(value);
+  int r = write_string(s, k, v, path);
+  free(s);
+  free(k);
+  free(v);
+  return r;
+}
+
 /* Replaces the section's keys by the key=value strings of the block (zero-separated, ending in a
    double zero); strings without '=' are skipped, as Windows does. */
 int WritePrivateProfileSection(const char *sect, const char *block, const char *path)
 {
   Ini ini;
   int s, i;
-  char *item, *eq;
+  char *item, *eq, *name;
   if (!block) return WritePrivateProfileString(sect, NULL, NULL, path);
   if (!sect || !path) return fail(EINVAL);
   load(&ini, path);
-  s = add_sect(&ini, sect);
+  s = add_sect(&ini, name = to_ansi(sect));
+  free(name);
   for (i = sect_end(&ini, s) - 1; i > s; i--)
     if (ini.l[i].name) drop(&ini, i);
   for (; *block; block += strlen(block) + 1) {
@@ -205,16 +236,18 @@ int WritePrivateProfileSection(const char *sect, const char *block, const char *
 }
 
 /* Copies the key's value (quotes around it dropped) or, when missing, the default (trailing
-   blanks dropped); at most size - 1 characters plus a zero; returns the characters copied. */
+   blanks dropped) as UTF-8; at most size - 1 characters, and no more bytes, plus a zero; returns
+   the characters copied. */
 int GetPrivateProfileString(const char *sect, const char *key, const char *def, char *buf, int size, const char *path)
 {
   Ini ini;
-  int s, k, n;
-  char *v = strdup(def ? def : "");
+  int s, k, n, o;
+  char *v = to_ansi(def ? def : ""), *a_sect = to_ansi(sect), *a_key = to_ansi(key);
   const char *src;
   size_t len;
+  unsigned char c;
   load(&ini, path);
-  if ((s = find_sect(&ini, sect)) >= 0 && (k = find_key(&ini, s, key)) >= 0 && ini.l[k].value) {
+  if ((s = find_sect(&ini, a_sect)) >= 0 && (k = find_key(&ini, s, a_key)) >= 0 && ini.l[k].value) {
     src = ini.l[k].value;
     len = strlen(src);
     if (len >= 2 && (*src == '"' || *src == '\'') && src[len - 1] == *src) { src++; len -= 2; }
@@ -224,10 +257,13 @@ int GetPrivateProfileString(const char *sect, const char *key, const char *def, 
     for (len = strlen(v); len > 0 && v[len - 1] == ' '; ) v[--len] = 0;
   }
   unload(&ini);
+  free(a_sect);
+  free(a_key);
   if (size <= 0) { free(v); return 0; }
-  n = (int)strlen(v) < size - 1 ? (int)strlen(v) : size - 1;
-  memcpy(buf, v, n);
-  buf[n] = 0;
+  for (n = o = 0; (c = (unsigned char)v[n]) != 0 && o + 1 + (c >= 0x80) < size; n++)
+    if (c < 0x80) buf[o++] = c;
+    else { buf[o++] = 0xC0 | c >> 6; buf[o++] = 0x80 | (c & 0x3F); }
+  buf[o] = 0;
   free(v);
   return n;
 }
@@ -258,11 +294,13 @@ int GetPrivateProfileSection(const char *sect, char *buf, int size, const char *
 {
   Ini ini;
   int s, i, e;
-  char *block = NULL;
+  char *block = NULL, *name = to_ansi(sect);
   size_t len = 0;
   FILE *f = open_memstream(&block, &len);
   load(&ini, path);
-  if ((s = find_sect(&ini, sect)) >= 0)
+  s = find_sect(&ini, name);
+  free(name);
+  if (s >= 0)
     for (i = s + 1, e = sect_end(&ini, s); i < e; i++)
       if (ini.l[i].name) {
         fputs(ini.l[i].name, f);
