@@ -19,13 +19,13 @@ namespace De.Torderel.CPWS.Framework.Utils.Tests
                 TestHost.WriteScript(Path.Combine(host.Component.ConfigPath, "DBTransform10.xml"), "INSERT INTO [Liste] ([Nr]) VALUES (10)");
                 TestHost.WriteScript(Path.Combine(host.Component.ConfigPath, "DBTransform2.xml"), "CREATE TABLE [Liste] ([Nr] int NULL)");
                 string key;
-                using (DBFunctions db = new DBFunctions(host.Config, "Abc.mdb", out key, true))
+                using (DBFunctions db = new DBFunctions(host.Config, "Mandant.001.mdb", out key, true))
                 {
                     DataTable versions = db.GetDataTable(Versions);
                     Assert.Equal(new[] { "0/1", "2/1", "10/1" }, Rows(versions));
                     Assert.Equal(10, Convert.ToInt32(db.GetResultScalar("SELECT [Nr] FROM [Liste]")));
                 }
-                using (DBFunctions db = new DBFunctions(new ConfigDBCompSpec(TestHost.ComponentId, "Data", "1.0"), "Abc.mdb", "zweiter", true))
+                using (DBFunctions db = new DBFunctions(new ConfigDBCompSpec(TestHost.ComponentId, "Data", "1.0"), "Mandant.001.mdb", "zweiter", true))
                 {
                     Assert.Equal(3, db.GetDataTable(Versions).Rows.Count);
                 }
@@ -64,8 +64,8 @@ namespace De.Torderel.CPWS.Framework.Utils.Tests
                 string transform = TestHost.WriteScript(Path.Combine(host.Root, "transform.xml"), "ALTER TABLE [Auftrag] ADD [Text] NVARCHAR(20) NULL");
                 Assert.True(DBAccess.CreateDatabase(cfg, make, cfg.LogDir, "Erst.mdb").OpSucceeded);
                 Assert.True(DBAccess.TransformDatabase(cfg, transform, cfg.LogDir, "Erst.mdb").OpSucceeded);
-                Assert.True(DBAccess.EnsureDatabase(cfg, make, cfg.LogDir, "Zweit.mdb").OpSucceeded);
-                Assert.True(DBAccess.EnsureDatabase(cfg, make, cfg.LogDir, "Zweit.mdb").OpSucceeded);
+                Assert.True(DBAccess.EnsureDatabase(cfg, make, cfg.LogDir, "Lohn.2024.mdb").OpSucceeded);
+                Assert.True(DBAccess.EnsureDatabase(cfg, make, cfg.LogDir, "Lohn.2024.mdb").OpSucceeded);
                 using (DBFunctions db = new DBFunctions(Path.Combine(cfg.CurrentActiveDataDir, "Erst.mdb"), "erst"))
                 {
                     Assert.Equal(0, db.GetDataTable("SELECT [Nr], [Text] FROM [Auftrag]").Rows.Count);

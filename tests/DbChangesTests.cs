@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;
@@ -123,6 +124,22 @@ namespace De.Torderel.CPWS.Framework.Utils.Tests
                     "INSERT INTO [Kunde] VALUES (4, N'Dora')", "DELETE FROM [Kunde] WHERE [Nr] = 1");
                 Assert.True(given.OpSucceeded, given.ErrMsg);
                 Assert.Equal(new[] { "3 Carla", "4 Dora" }, DbAccessTests.Texts(db.GetDataTable(Kunden)));
+            }
+        }
+
+        [Fact]
+        public void ARowWithALiteralDateIsChangedThroughTheCommandBuilder()
+        {
+            using (TestHost host = new TestHost())
+            using (DBFunctions db = DbAccessTests.Open(host, "CREATE TABLE [Artikel2] ([Nr] INT NOT NULL, [Bestand] INT NULL, [Datum] DATETIME NULL, CONSTRAINT [PK_Artikel2] PRIMARY KEY CLUSTERED ([Nr]))",
+                "INSERT INTO [Artikel2] VALUES (1, 500, '2024-01-10 09:00:00')"))
+            {
+                SqlDataAdapter adapter;
+                DataSet ds = db.GetDataSet("SELECT [Nr], [Bestand], [Datum] FROM [Artikel2]", "Artikel2", out adapter);
+                ds.Tables["Artikel2"].Rows.Find(1)["Bestand"] = 501;
+                Result updated = db.UpdateTable(adapter, ds, "Artikel2");
+                Assert.True(updated.OpSucceeded, updated.ErrMsg);
+                Assert.Equal(501, Convert.ToInt32(db.GetResultScalar("SELECT [Bestand] FROM [Artikel2] WHERE [Datum] = '2024-01-10T09:00:00.000'")));
             }
         }
 

@@ -8,7 +8,8 @@
  *   "script|file|script folder"   runs <script folder>/<script>.xml; XmlFile then names the
  *                                 standard action file (dimistd.xml), whose action - run that
  *                                 script - the stand-in does itself.
- * ".mdb" is added to a name without extension. The window properties have nothing to show here.
+ * The first form's name comes without its extension (DBAccess strips it), so ".mdb" is always
+ * added; the second keeps the file name as given. The window properties have nothing to show here.
  */
 using System;
 using System.Data.SqlClient;
@@ -42,7 +43,7 @@ namespace Torderel.Framework.Data
                 script = Path.HasExtension(script) ? script : script + ".xml";
             }
             string name = fields.Length > 1 ? fields[1] : "";
-            string database = Path.Combine(DatapathName ?? "", Path.HasExtension(name) ? name : name + ".mdb");
+            string database = Path.Combine(DatapathName ?? "", fields.Length == 3 ? name : name + ".mdb");
             _log = "Dimitra: Skript '" + script + "', Datenbank '" + database + "': ";
             if (fields.Length < 2 || name.Length == 0 || script == null || !File.Exists(script))
             {

@@ -66,6 +66,18 @@ namespace Torderel.Framework.Data.SqlServerStandIn
         public bool IsOutput;
     }
 
+    /// <summary>The collation of date columns: dates kept as text compare as the dates they name, whether
+    /// written as a literal (with or without time or milliseconds) or bound as a parameter.</summary>
+    [SqliteFunction(Name = "DATETIME", FuncType = FunctionType.Collation)]
+    public class DateTimeCollation : SqliteFunction
+    {
+        public override int Compare(string a, string b)
+        {
+            DateTime x, y;
+            return DateTime.TryParse(a, CultureInfo.InvariantCulture, DateTimeStyles.None, out x) && DateTime.TryParse(b, CultureInfo.InvariantCulture, DateTimeStyles.None, out y)
+                ? x.CompareTo(y) : string.CompareOrdinal(a, b);
+        }
+    }
 
     public class SqliteSession : IDisposable
     {
@@ -112,6 +124,8 @@ namespace Torderel.Framework.Data.SqlServerStandIn
                 }
             return r;
         }
+
+        static SqliteSession() { SqliteFunction.RegisterFunction(typeof(DateTimeCollation)); }
 
         /// <summary>Opens a database; throws an exception with SQL Server's message when the file is missing.</summary>
         public SqliteSession(string dbPath)

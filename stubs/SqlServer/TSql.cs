@@ -35,6 +35,7 @@ namespace Torderel.Framework.Data.SqlServerStandIn
         static readonly HashSet<string> Starts = new HashSet<string> { "SELECT", "INSERT", "UPDATE", "DELETE", "CREATE", "ALTER", "DROP",
             "TRUNCATE", "SET", "IF", "ELSE", "EXEC", "EXECUTE", "DECLARE", "RETURN", "BEGIN", "END", "PRINT", "COMMIT", "ROLLBACK" };
         static readonly HashSet<string> CharTypes = new HashSet<string> { "NVARCHAR", "VARCHAR", "NCHAR", "CHAR", "VARBINARY" };
+        static readonly HashSet<string> DateTypes = new HashSet<string> { "DATETIME", "DATETIME2", "SMALLDATETIME", "DATE" };
 
         public static List<Tok> Lex(string s)
         {
@@ -229,7 +230,8 @@ namespace Torderel.Framework.Data.SqlServerStandIn
 
         /// <summary>CREATE TABLE: IDENTITY column -> INTEGER PRIMARY KEY AUTOINCREMENT; the PRIMARY KEY constraint
         /// listing it is dropped (or kept as UNIQUE when it lists more columns); a missing comma before a
-        /// table constraint is added; what follows the column list (ON [PRIMARY]) is dropped.</summary>
+        /// table constraint is added; what follows the column list (ON [PRIMARY]) is dropped; date columns
+        /// get the collation DATETIME (SqliteSession), so that they compare as dates however they were written.</summary>
         public static List<Tok> CreateTable(List<Tok> t)
         {
             int open = t.FindIndex(k => k.Text == "("), depth = 0, close = -1;
@@ -255,6 +257,7 @@ namespace Torderel.Framework.Data.SqlServerStandIn
             {
                 var it = item;
                 if (it == ident) it = new List<Tok> { it[0], W("INTEGER"), W("PRIMARY"), W("KEY"), W("AUTOINCREMENT") };
+                else if (it.Count > 1 && DateTypes.Contains(it[1].Val.ToUpperInvariant())) it = it.Concat(new[] { W("COLLATE"), W("DATETIME") }).ToList();
                 else if (ident != null && IsTableConstraint(it, 0) && it.Any(k => k.Is("PRIMARY")))
                 {
                     int lp = it.FindIndex(k => k.Text == "(");
