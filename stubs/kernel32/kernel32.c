@@ -99,9 +99,11 @@ static char *to_ansi(const char *s)
   unsigned long u;
   int n;
   if (!s) return NULL;
-  for (r = o = malloc(strlen(s) + 1); (c = (unsigned char)*s++) != 0; *o++ = u <= 0xFF ? (char)u : '?') {
+  r = o = malloc(strlen(s) + 1);
+  while ((c = (unsigned char)*s++) != 0) {
     n = c >= 0xF0 ? 3 : c >= 0xE0 ? 2 : c >= 0xC0 ? 1 : 0;
     for (u = n ? c & (0x3F >> n) : c; n-- > 0 && (*s & 0xC0) == 0x80; ) u = u << 6 | (*s++ & 0x3F);
+    *o++ = u <= 0xFF ? (char)u : '?';
   }
   *o = 0;
   return r;
