@@ -72,8 +72,8 @@ namespace De.Torderel.CPWS.Framework.Utils
 				throw new System.ArgumentException("Es müssen Buttons übergeben werden.", "ButtonCaptions");
 			}
 			// Equal upper bounds mean equal lengths, so ButtonCaptions[i] and ButtonResults[i]
-			// always describe the same button.
-			if (ButtonCaptions.GetUpperBound(0) != ButtonResults.GetUpperBound(0))
+			// always describe the same button; without ButtonResults the buttons have no result.
+			if (ButtonResults != null && ButtonCaptions.GetUpperBound(0) != ButtonResults.GetUpperBound(0))
 			{
 				throw new System.ArgumentException("Anzahl übergebener ButtonResults muss der Anzahl der Buttons entsprechen.", "ButtonResults");
 			}
@@ -139,7 +139,7 @@ namespace De.Torderel.CPWS.Framework.Utils
 				if (cancelButton.ToString() == fButton.Name)
 				{
 					this.CancelButton = fButton;
-					if (_DefaultResult == DialogResult.None) _DefaultResult = ButtonResults[i];
+					if (_DefaultResult == DialogResult.None && ButtonResults != null) _DefaultResult = ButtonResults[i];
 				}
 			}
 

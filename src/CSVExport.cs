@@ -31,7 +31,7 @@ namespace De.Torderel.CPWS.Framework.Utils
             // Starts as failed with an empty message, so only reaching the end of the try block
             // marks success.
             Result fResult = new Result(false, string.Empty);
-            StreamWriter sw;
+            StreamWriter sw = null;
             int i = 0;
             try
             {
@@ -69,6 +69,9 @@ namespace De.Torderel.CPWS.Framework.Utils
             }
             catch (Exception ex)
             {
+                // The writer is closed on the error path too, so the file is not left locked.
+                if (sw != null)
+                    sw.Dispose();
                 // Any exception is caught and reported only through the Result, so the caller must
                 // check OpSucceeded.
                 fResult.ErrMsg = "Fehler beim Schreiben der Datei " + strFilePath + ex.Message;
@@ -87,7 +90,7 @@ namespace De.Torderel.CPWS.Framework.Utils
         public static Result ExportData(DataTable dtData, string strFilePath, string[] strColumnNamesNoExport)
         {
             Result fResult = new Result(false, string.Empty);
-            StreamWriter sw;
+            StreamWriter sw = null;
             int i = 0;
             try
             {
@@ -120,6 +123,8 @@ namespace De.Torderel.CPWS.Framework.Utils
             }
             catch (Exception ex)
             {
+                if (sw != null)
+                    sw.Dispose();
                 fResult.ErrMsg = "Fehler beim Schreiben der Datei " + strFilePath + ex.Message;
                 fResult.OpSucceeded = false;
             }
@@ -135,7 +140,7 @@ namespace De.Torderel.CPWS.Framework.Utils
         public static Result ExportDataWithColumnNames(DataTable dtData, string strFilePath)
         {
             Result fResult = new Result(false, string.Empty);
-            StreamWriter sw;
+            StreamWriter sw = null;
             int i = 0;
             try
             {
@@ -175,6 +180,8 @@ namespace De.Torderel.CPWS.Framework.Utils
             }
             catch (Exception ex)
             {
+                if (sw != null)
+                    sw.Dispose();
                 fResult.ErrMsg = "Fehler beim Schreiben der Datei " + strFilePath + ex.Message;
                 fResult.OpSucceeded = false;
             }
@@ -191,7 +198,7 @@ namespace De.Torderel.CPWS.Framework.Utils
         public static Result ExportDataWithColumnNames(DataTable dtData, string strFilePath, string[] strColumnNamesNoExport)
         {
             Result fResult = new Result(false, string.Empty);
-            StreamWriter sw;
+            StreamWriter sw = null;
             int i = 0;
             try
             {
@@ -235,6 +242,8 @@ namespace De.Torderel.CPWS.Framework.Utils
             }
             catch (Exception ex)
             {
+                if (sw != null)
+                    sw.Dispose();
                 fResult.ErrMsg = "Fehler beim Schreiben der Datei " + strFilePath + ex.Message;
                 fResult.OpSucceeded = false;
             }

@@ -431,8 +431,8 @@ namespace De.Torderel.CPWS.Framework.Utils
                     ret = CreateDatabase(configOfProgToEnsureDB, strScriptFile, strLogDir, strDBName);
                     if (!ret.OpSucceeded)
                     {
-                        // CreateDatabase lets its own DbAccessException escape for a non-OK code,
-                        // and that also ends up in the catch below.
+                        // A failed create, a non-OK code included, is turned into an exception
+                        // that ends up in the catch below.
                         throw new DbAccessException(ret.ErrMsg);
                     }
                     else
@@ -553,14 +553,13 @@ namespace De.Torderel.CPWS.Framework.Utils
 
                 if (res != DimitraErrorCode.DimitraError_OK)
                 {
-                    // Only COMException is caught below, so this exception, the non-COM failures
-                    // and a failed retry all leave the method. The EnsureDatabase methods catch
-                    // them, but direct callers must be ready for them.
+                    // The catch below turns this exception, like any other failure, into a failed
+                    // Result.
                     throw new DbAccessException(res.ToString());
                 }
                 ret.OpSucceeded = true;
             }
-            catch (System.Runtime.InteropServices.COMException ex)
+            catch (Exception ex)
             {
                 LoggingService.Log(LogLevelEnum.Error, "DBAccess CreateDatabase: Error while creating database: " + ex.Message);
                 ret.OpSucceeded = false;
@@ -615,13 +614,13 @@ namespace De.Torderel.CPWS.Framework.Utils
 
                 if (res != DimitraErrorCode.DimitraError_OK)
                 {
-                    // Raised with the code's name and, as in CreateDatabase, not caught by the
-                    // COMException handler, so it reaches the caller.
+                    // Raised with the code's name and, as in CreateDatabase, turned into a failed
+                    // Result by the catch below.
                     throw new DbAccessException(res.ToString());
                 }
                 ret.OpSucceeded = true;
             }
-            catch (System.Runtime.InteropServices.COMException ex)
+            catch (Exception ex)
             {
                 LoggingService.Log(LogLevelEnum.Error, "DBAccess CreateDatabase: Error while creating database: " + ex.Message);
                 ret.OpSucceeded = false;

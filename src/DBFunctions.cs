@@ -425,7 +425,8 @@ namespace De.Torderel.CPWS.Framework.Utils
 
 						// A final fresh connection is built and opened whether or not any
 						// transform ran, so the instance always ends construction with a newly
-						// created open connection.
+						// created open connection; the one open until now is closed first.
+						OpResult = CloseConnection();
 						_con = DBAccess.GetConnectionStandardUser( Path.Combine( configWrapper.CurrentActiveDataDir, strDBFile ), strKey );
 						OpResult = OpenConnection();
 						if ( ! OpResult.OpSucceeded )
@@ -603,7 +604,8 @@ namespace De.Torderel.CPWS.Framework.Utils
 						}
 
 						// Ends construction with a freshly created open connection whether or not
-						// any transform was applied.
+						// any transform was applied; the one open until now is closed first.
+						OpResult = CloseConnection();
 						_con = DBAccess.GetConnectionStandardUser( Path.Combine( configWrapper.CurrentActiveDataDir, strDBFile ), strKey );
 						OpResult = OpenConnection();
 						if ( ! OpResult.OpSucceeded )
@@ -1386,25 +1388,31 @@ namespace De.Torderel.CPWS.Framework.Utils
 			char[] chReadBuffer = new char[1024];	//Die Datenblöcke werden schrittweise gelesen
 			long iBookMark = 0;
 
-			while ( sqlReader.Read() )
+			try
 			{
-				iBookMark = 0;
-				// GetChars copies at most the buffer length starting at character offset iBookMark
-				// and returns how many characters it actually copied.
-				long iDataSize = sqlReader.IsDBNull(iColIndex) ? 0 : sqlReader.GetChars(iColIndex, iBookMark, chReadBuffer, 0, chReadBuffer.Length);
-				// A NULL value is not read and an empty one returns 0 on the first read, so nothing
-				// is appended for that row.
-				while ( iDataSize > 0 )
+				while ( sqlReader.Read() )
 				{
-					iBookMark += iDataSize;			//Positionsmarke für den nächsten Lesevorgang setzen
-					for ( int i = 0; i < iDataSize; i++ )
-						sb.Append(chReadBuffer[i]);	//Anhängen des gelesenen Bereichs
-					iDataSize = sqlReader.GetChars(iColIndex, iBookMark, chReadBuffer, 0, chReadBuffer.Length);
+					iBookMark = 0;
+					// GetChars copies at most the buffer length starting at character offset iBookMark
+					// and returns how many characters it actually copied.
+					long iDataSize = sqlReader.IsDBNull(iColIndex) ? 0 : sqlReader.GetChars(iColIndex, iBookMark, chReadBuffer, 0, chReadBuffer.Length);
+					// A NULL value is not read and an empty one returns 0 on the first read, so nothing
+					// is appended for that row.
+					while ( iDataSize > 0 )
+					{
+						iBookMark += iDataSize;			//Positionsmarke für den nächsten Lesevorgang setzen
+						for ( int i = 0; i < iDataSize; i++ )
+							sb.Append(chReadBuffer[i]);	//Anhängen des gelesenen Bereichs
+						iDataSize = sqlReader.GetChars(iColIndex, iBookMark, chReadBuffer, 0, chReadBuffer.Length);
+					}
 				}
 			}
-			// Closing the reader frees the shared connection for other commands; the connection
-			// itself stays open.
-			sqlReader.Close();						//Die DataReader wieder freigeben
+			finally
+			{
+				// Closing the reader, also after a failed read, frees the shared connection for other
+				// commands; the connection itself stays open.
+				sqlReader.Close();						//Die DataReader wieder freigeben
+			}
 
 			return sb.ToString();					//den Gesamtstring zurückgeben
 		}

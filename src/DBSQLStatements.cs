@@ -111,7 +111,7 @@ namespace De.Torderel.CPWS.Framework.Utils
 
                 foreach (DataColumn dc in dtTable.PrimaryKey)
                 {
-                    strSQL = strSQL + "[" + GetEscapedName(dc.ColumnName) + "],";
+                    strSQL = strSQL + "[" + GetEscapedName(HelperRoutines.EnsurePrefix(strColPrefix, dc.ColumnName)) + "],";
                 }
 
                 strSQL = strSQL.TrimEnd(new char[] { ',' }) + ")" + System.Environment.NewLine;
@@ -220,7 +220,7 @@ namespace De.Torderel.CPWS.Framework.Utils
 
                 foreach (DataColumn dc in dtTable.PrimaryKey)
                 {
-                    strSQL = strSQL + "[" + GetEscapedName(dc.ColumnName) + "],";
+                    strSQL = strSQL + "[" + GetEscapedName(HelperRoutines.EnsurePrefix(strColPrefix, dc.ColumnName)) + "],";
                 }
 
                 strSQL = strSQL.TrimEnd(new char[] { ',' }) + ")" + System.Environment.NewLine;
@@ -268,6 +268,10 @@ namespace De.Torderel.CPWS.Framework.Utils
                 if (!dtColumns.Columns.Contains("IsHidden") || (bool)drColumn["IsHidden"] == false)
                 {
                     strSQL = strSQL + "[" + GetEscapedName(drColumn["ColumnName"].ToString()) + "] " + GetSQLType(drColumn);
+                }
+                else
+                {
+                    continue;
                 }
                 if (blnPrimaryColumns)
                 {
@@ -359,6 +363,10 @@ namespace De.Torderel.CPWS.Framework.Utils
                 {
                     strSQL = strSQL + "[" + GetEscapedName(HelperRoutines.EnsurePrefix(strColPrefix, drColumn["ColumnName"].ToString())) + "] " + GetSQLType(drColumn);
                 }
+                else
+                {
+                    continue;
+                }
                 if (blnPrimaryColumns)
                 {
                     foreach (int index in primaryKeys)
@@ -447,6 +455,10 @@ namespace De.Torderel.CPWS.Framework.Utils
                 if (!dtColumns.Columns.Contains("IsHidden") || (bool)drColumn["IsHidden"] == false)
                 {
                     strSQL = strSQL + "[" + GetEscapedName(drColumn["ColumnName"].ToString()) + "] " + GetSQLType(drColumn);
+                }
+                else
+                {
+                    continue;
                 }
                 if (blnPrimaryColumns)
                 {
@@ -933,7 +945,7 @@ namespace De.Torderel.CPWS.Framework.Utils
             {
                 foreach (DataColumn dc in dtTable.PrimaryKey)
                 {
-                    strSQL = strSQL + "[" + GetEscapedName(dc.ColumnName) + "],";
+                    strSQL = strSQL + "[" + GetEscapedName(HelperRoutines.EnsurePrefix(strColPrefix, dc.ColumnName)) + "],";
                 }
             }
 
@@ -1044,7 +1056,7 @@ namespace De.Torderel.CPWS.Framework.Utils
             {
                 foreach (DataColumn dc in dtTable.PrimaryKey)
                 {
-                    strSQL = strSQL + "[" + GetEscapedName(dc.ColumnName) + "],";
+                    strSQL = strSQL + "[" + GetEscapedName(HelperRoutines.EnsurePrefix(strColPrefix, dc.ColumnName)) + "],";
                 }
             }
 
@@ -1088,11 +1100,15 @@ namespace De.Torderel.CPWS.Framework.Utils
             {
                 bool blnColIsPrimary;
 
-                blnColIsPrimary = false;
+                blnColIsPrimary = !blnPrimaryColumns && GetPrimaryKeys(dtColumns).Contains(drColumn["ColumnName"].ToString());
 
                 if (!dtColumns.Columns.Contains("IsHidden") || (bool)drColumn["IsHidden"] == false)
                 {
                     strSQL = strSQL + "[" + GetEscapedName(drColumn["ColumnName"].ToString()) + "] " + GetSQLType(drColumn);
+                }
+                else
+                {
+                    continue;
                 }
                 if (blnPrimaryColumns)
                 {
@@ -1178,11 +1194,15 @@ namespace De.Torderel.CPWS.Framework.Utils
             {
                 bool blnColIsPrimary;
 
-                blnColIsPrimary = false;
+                blnColIsPrimary = !blnPrimaryColumns && GetPrimaryKeys(dtColumns).Contains(drColumn["ColumnName"].ToString());
 
                 if (!dtColumns.Columns.Contains("IsHidden") || (bool)drColumn["IsHidden"] == false)
                 {
                     strSQL = strSQL + "[" + GetEscapedName(HelperRoutines.EnsurePrefix(strColPrefix, drColumn["ColumnName"].ToString())) + "] " + GetSQLType(drColumn);
+                }
+                else
+                {
+                    continue;
                 }
                 if (blnPrimaryColumns)
                 {
@@ -1215,7 +1235,7 @@ namespace De.Torderel.CPWS.Framework.Utils
             {
                 foreach (int index in primaryKeys)
                 {
-                    strPrimaryColumns = strPrimaryColumns + "[" + GetEscapedName(dtColumns.Rows[index]["ColumnName"].ToString()) + "], ";
+                    strPrimaryColumns = strPrimaryColumns + "[" + GetEscapedName(HelperRoutines.EnsurePrefix(strColPrefix, dtColumns.Rows[index]["ColumnName"].ToString())) + "], ";
                 }
             }
             else
@@ -1223,7 +1243,7 @@ namespace De.Torderel.CPWS.Framework.Utils
                 string[] arrPKs;
 
                 arrPKs = GetPrimaryKeys(dtColumns);
-                strPrimaryColumns += string.Join(", ", arrPKs.Select(strPK => "[" + GetEscapedName(strPK) + "]"));
+                strPrimaryColumns += string.Join(", ", arrPKs.Select(strPK => "[" + GetEscapedName(HelperRoutines.EnsurePrefix(strColPrefix, strPK)) + "]"));
                 blnPrimaryColumns = arrPKs.Length > 0;
             }
 
@@ -1269,11 +1289,15 @@ namespace De.Torderel.CPWS.Framework.Utils
             {
                 bool blnColIsPrimary;
 
-                blnColIsPrimary = false;
+                blnColIsPrimary = !blnPrimaryColumns && GetPrimaryKeys(dtColumns).Contains(drColumn["ColumnName"].ToString());
 
                 if (!dtColumns.Columns.Contains("IsHidden") || (bool)drColumn["IsHidden"] == false)
                 {
                     strSQL = strSQL + "[" + GetEscapedName(drColumn["ColumnName"].ToString()) + "] " + GetSQLType(drColumn);
+                }
+                else
+                {
+                    continue;
                 }
                 if (blnPrimaryColumns)
                 {
@@ -1361,11 +1385,15 @@ namespace De.Torderel.CPWS.Framework.Utils
             {
                 bool blnColIsPrimary;
 
-                blnColIsPrimary = false;
+                blnColIsPrimary = !blnPrimaryColumns && GetPrimaryKeys(dtColumns).Contains(drColumn["ColumnName"].ToString());
 
                 if (!dtColumns.Columns.Contains("IsHidden") || (bool)drColumn["IsHidden"] == false)
                 {
                     strSQL = strSQL + "[" + GetEscapedName(HelperRoutines.EnsurePrefix(strColPrefix, drColumn["ColumnName"].ToString())) + "] " + GetSQLType(drColumn);
+                }
+                else
+                {
+                    continue;
                 }
                 if (blnPrimaryColumns)
                 {
@@ -1398,7 +1426,7 @@ namespace De.Torderel.CPWS.Framework.Utils
             {
                 foreach (int index in primaryKeys)
                 {
-                    strPrimaryColumns = strPrimaryColumns + "[" + GetEscapedName(dtColumns.Rows[index]["ColumnName"].ToString()) + "], ";
+                    strPrimaryColumns = strPrimaryColumns + "[" + GetEscapedName(HelperRoutines.EnsurePrefix(strColPrefix, dtColumns.Rows[index]["ColumnName"].ToString())) + "], ";
                 }
             }
             else
@@ -1406,7 +1434,7 @@ namespace De.Torderel.CPWS.Framework.Utils
                 string[] arrPKs;
 
                 arrPKs = GetPrimaryKeys(dtColumns);
-                strPrimaryColumns += string.Join(", ", arrPKs.Select(strPK => "[" + GetEscapedName(strPK) + "]"));
+                strPrimaryColumns += string.Join(", ", arrPKs.Select(strPK => "[" + GetEscapedName(HelperRoutines.EnsurePrefix(strColPrefix, strPK)) + "]"));
                 blnPrimaryColumns = arrPKs.Length > 0;
             }
 
@@ -1866,7 +1894,7 @@ namespace De.Torderel.CPWS.Framework.Utils
             {
                 sbFields.Append("[" + GetEscapedName(dc.ColumnName) + "], ");
                 sbValues.Append("{" + intPos.ToString() + "},");
-                oValues[intPos] = drData[dc];
+                oValues[intPos] = GetValueSQL(drData[dc]);
                 intPos++;
             }
 
@@ -1901,7 +1929,7 @@ namespace De.Torderel.CPWS.Framework.Utils
             {
                 sbFields.Append("[" + GetEscapedName(dc.ColumnName) + "], ");
                 sbValues.Append("{" + intPos.ToString() + "},");
-                oValues[intPos] = drData[dc];
+                oValues[intPos] = GetValueSQL(drData[dc]);
                 intPos++;
             }
 
@@ -1943,7 +1971,7 @@ namespace De.Torderel.CPWS.Framework.Utils
                 {
                     sbFields.Append("[" + GetEscapedName(dc.ColumnName) + "], ");
                     sbValues.Append("{" + intPos.ToString() + "},");
-                    oValues[intPos] = drRow[dc];
+                    oValues[intPos] = GetValueSQL(drRow[dc]);
                     intPos++;
                 }
 
@@ -1987,7 +2015,7 @@ namespace De.Torderel.CPWS.Framework.Utils
                 {
                     sbFields.Append("[" + GetEscapedName(dc.ColumnName) + "], ");
                     sbValues.Append("{" + intPos.ToString() + "},");
-                    oValues[intPos] = drRow[dc];
+                    oValues[intPos] = GetValueSQL(drRow[dc]);
                     intPos++;
                 }
 
@@ -2030,7 +2058,7 @@ namespace De.Torderel.CPWS.Framework.Utils
                 {
                     sbFields.Append("[" + GetEscapedName(dc.ColumnName) + "], ");
                     sbValues.Append("{" + intPos.ToString() + "},");
-                    oValues[intPos] = drRow[dc];
+                    oValues[intPos] = GetValueSQL(drRow[dc]);
                     intPos++;
                 }
 
@@ -2072,7 +2100,7 @@ namespace De.Torderel.CPWS.Framework.Utils
                 {
                     sbFields.Append("[" + GetEscapedName(dc.ColumnName) + "], ");
                     sbValues.Append("{" + intPos.ToString() + "},");
-                    oValues[intPos] = drRow[dc];
+                    oValues[intPos] = GetValueSQL(drRow[dc]);
                     intPos++;
                 }
 
@@ -2639,7 +2667,7 @@ namespace De.Torderel.CPWS.Framework.Utils
             }
             else if (strSQLTypeName.EndsWith("char") || "uniqueidentifier".Equals(strSQLTypeName))
             {
-                strSQL = '\'' + ((string)oData).Replace("'", "''") + '\'';
+                strSQL = '\'' + oData.ToString().Replace("'", "''") + '\'';
             }
             else if (strSQLTypeName.EndsWith("datetime"))
             {
@@ -2647,7 +2675,38 @@ namespace De.Torderel.CPWS.Framework.Utils
             }
             else
             {
-                strSQL = string.Format("{0}", oData);
+                strSQL = string.Format(CultureInfo.InvariantCulture, "{0}", oData);
+            }
+
+            return strSQL;
+        }
+        /// <summary>
+        /// Gets the value of a data row as SQL literal.
+        /// </summary>
+        /// <param name="oData">The data.</param>
+        private static string GetValueSQL(object oData)
+        {
+            string strSQL;
+
+            if (oData == null || oData == DBNull.Value)
+            {
+                strSQL = "NULL";
+            }
+            else if (oData is string || oData is char || oData is Guid)
+            {
+                strSQL = "N'" + oData.ToString().Replace("'", "''") + "'";
+            }
+            else if (oData is DateTime)
+            {
+                strSQL = string.Format(CultureInfo.InvariantCulture, "'{0:yyyy-MM-ddTHH:mm:ss.fff}'", oData);
+            }
+            else if (oData is bool)
+            {
+                strSQL = (bool)oData ? "1" : "0";
+            }
+            else
+            {
+                strSQL = string.Format(CultureInfo.InvariantCulture, "{0}", oData);
             }
 
             return strSQL;

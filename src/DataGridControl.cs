@@ -65,8 +65,8 @@ namespace De.Torderel.CPWS.Framework.Utils
     private void dataGridView_DragDrop(object sender, DragEventArgs e)
     {
       // Drops are only accepted in edit mode. The text is split into lines on newlines and into
-      // cells on tabs, so a\tb\r\nc\td becomes the rows a,b and c,d once Trim removes the carriage
-      // return.
+      // cells on tabs, so a\tb\r\nc\td becomes the rows a,b and c,d once the carriage return is
+      // removed; empty cells at either end keep their place.
       if (EditMode.edit != (_gridEditMode & EditMode.edit))
         return;
       if (!e.Data.GetDataPresent(DataFormats.Text))
@@ -76,7 +76,7 @@ namespace De.Torderel.CPWS.Framework.Utils
       DataTable t = (DataTable)dataGridView.DataSource;
       foreach (String s in rows)
       {
-        String trimmed = s.Trim();
+        String trimmed = s.TrimEnd('\r');
         if (0 == trimmed.Length)
           continue;
         String[] cols = trimmed.Split(new Char[] { '\t' });
@@ -201,6 +201,9 @@ namespace De.Torderel.CPWS.Framework.Utils
         return;
       if (null == _dapt)
         return;
+      // The row being edited is ended first, so its changes are part of the update.
+      dataGridView.EndEdit();
+      dataGridView.BindingContext[dataGridView.DataSource].EndCurrentEdit();
       _dapt.Update((DataTable)dataGridView.DataSource);
       _dirty = false;
     }

@@ -1,7 +1,6 @@
 /*
  * Keeps per-form control values in a database settings table. The constructor reads the whole
- * table once into a data set, which is kept with its adapter in static fields that every instance
- * shares. LoadControlSettings takes the rows of one form number and writes each stored value into
+ * table once into a data set, which each instance keeps with its adapter. LoadControlSettings takes the rows of one form number and writes each stored value into
  * the control that the row's dot-separated key names, finding it by walking the control tree from
  * the given collection. SaveControlSettings goes the other way: it builds the path of every leaf
  * control, changes the matching row or adds a new one, and passes data set and adapter to
@@ -54,11 +53,10 @@ namespace De.Torderel.CPWS.Framework.Utils
         private const string _strRadioButton = "RadioButton";
         private DBFunctions _myDBFunctions;
         /// <summary>
-        /// Static, so constructing a second instance replaces the adapter and data set the first
-        /// instance uses, and disposing any instance clears them for all.
+        /// Each instance has its own, so disposing one leaves the others' adapter and data set.
         /// </summary>
-        private static SqlDataAdapter _daAdapter;
-        private static DataSet _dsSetting;
+        private SqlDataAdapter _daAdapter;
+        private DataSet _dsSetting;
 
         #endregion
 
@@ -85,9 +83,8 @@ namespace De.Torderel.CPWS.Framework.Utils
         }
 
         /// <summary>
-        /// Only the managed branch does work: it disposes the shared adapter and data set and sets
-        /// both to null. With bCleanNative false nothing happens. Any instance that loads or saves
-        /// after this works with null fields until a new instance is constructed.
+        /// Only the managed branch does work: it disposes this instance's adapter and data set and
+        /// sets both to null. With bCleanNative false nothing happens.
         /// </summary>
         protected virtual void Dispose(bool bCleanNative)
         {

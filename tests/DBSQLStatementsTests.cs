@@ -67,6 +67,21 @@ namespace De.Torderel.CPWS.Framework.Utils.Tests
                 DBSQLStatements.GetCreateTableSQL("Kunde", "S", dt, (int[])null, "Kd"));
             Assert.Equal("CREATE TABLE [Kunde] ([KdNr] INT,[KdNa]]me] NVARCHAR(40) NULL,[kdNotiz] NVARCHAR(max) NULL CONSTRAINT [PK_Kunde] PRIMARY KEY CLUSTERED ([KdNr])" + NL + ")",
                 DBSQLStatements.GetCreateTableSQL("Kunde", dt, new Dictionary<string, int>(), "Kd"));
+            Assert.Equal("CREATE TABLE [Kunde] ([KdNr] INT,[KdNa]]me] NVARCHAR(40) NULL,[kdNotiz] NVARCHAR(max) NULL CONSTRAINT [PK_Kunde] PRIMARY KEY CLUSTERED ([KdNr])" + NL + ")",
+                DBSQLStatements.GetCreateTableSQL("Kunde", dt, "Kd"));
+            Assert.Equal("CREATE TABLE [Kunde] ([Kd_ID] int NOT NULL IDENTITY (1, 1),[KdNr] INT,[KdNa]]me] NVARCHAR(40) NULL,[kdNotiz] NVARCHAR(max) NULL CONSTRAINT [PK_Kunde] PRIMARY KEY CLUSTERED ([Kd_ID],[KdNr]))",
+                DBSQLStatements.GetCreateTableWithIDColumnSQL("Kunde", dt, (int[])null, "Kd"));
+        }
+
+        [Fact]
+        public void CreateTableLeavesOutHiddenColumns()
+        {
+            DataTable schema = new DataTableReader(Kunde()).GetSchemaTable();
+            schema.Columns.Add("IsHidden", typeof(bool));
+            foreach (DataRow column in schema.Rows)
+                column["IsHidden"] = column["ColumnName"].Equals("Notiz");
+            Assert.Equal("CREATE TABLE [Kunde] ([Nr] INT,[Na]]me] NVARCHAR(40) NULL CONSTRAINT [PK_Kunde] PRIMARY KEY CLUSTERED ([Nr]))",
+                DBSQLStatements.GetCreateTableSQL("Kunde", schema, (int[])null));
         }
 
         [Fact]
@@ -133,6 +148,29 @@ namespace De.Torderel.CPWS.Framework.Utils.Tests
             // Null values leave their field out; numbers are written culture-invariant.
             Assert.Equal("INSERT INTO [S].[T] (Nr, Betrag) VALUES (1, 1.5) ",
                 DBSQLStatements.GetInsertRowsSQL("S.T", fields, new object[] { 1, null, null, 1.5m }));
+        }
+
+        [Fact]
+        public void InsertFromARowAndValuesOfATypeWriteSqlLiterals()
+        {
+            DataTable dt = Kunde();
+            dt.Columns.Add("Seit", typeof(DateTime));
+            dt.Columns.Add("Betrag", typeof(decimal));
+            dt.Rows.Add(1, "O'Neil", null, new DateTime(2024, 1, 10, 9, 0, 0), 1.5m);
+            Assert.Equal("INSERT INTO [T] ([Nr], [Na]]me], [Notiz], [Seit], [Betrag]) VALUES (1,N'O''Neil',NULL,'2024-01-10T09:00:00.000',1.5) ",
+                DBSQLStatements.GetInsertRowsSQL("T", dt.Rows[0]));
+
+            System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal("1.5", DBSQLStatements.GetStringSQL(1.5m, "decimal"));
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+            Assert.Equal("'00000000-0000-0000-0000-000000000000'", DBSQLStatements.GetStringSQL(Guid.Empty, "uniqueidentifier"));
         }
     }
 }

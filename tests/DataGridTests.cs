@@ -169,6 +169,23 @@ namespace De.Torderel.CPWS.Framework.Utils.Tests
         }
 
         [Fact]
+        public void SaveTakesTheRowStillBeingEdited()
+        {
+            using (TestHost host = new TestHost())
+            using (DBFunctions db = OpenKunden(host))
+            {
+                using (DataGridForm form = new DataGridForm(Command(db), EditMode.edit))
+                    Desktop.Run(() => form.ShowDialog(),
+                        Desktop.Activate,
+                        f => ClickCell(f, 1, 2),
+                        f => Desktop.Key(f, 'x'),
+                        // A program's own toolbar saves without taking the focus from the grid.
+                        f => { Control(f).Save(); return Desktop.CloseCross(f); });
+                Assert.Equal(new[] { "1 Clara", "2 Bernd", "3 x" }, DbAccessTests.Texts(db.GetDataTable(Kunden + " ORDER BY [Nr]")));
+            }
+        }
+
+        [Fact]
         public void DroppedTextAddsRowsAndClosingAsksFirst()
         {
             DataTable table = Table(1);
@@ -177,10 +194,10 @@ namespace De.Torderel.CPWS.Framework.Utils.Tests
                 form.setupData(table);
                 Desktop.Run(() => form.ShowDialog(),
                     Desktop.Activate,
-                    f => Drop(f, "a\tb\r\nc\td") && Control(f).IsDirty && Desktop.CloseCross(f),
+                    f => Drop(f, "a\tb\r\nc\td\r\n\te") && Control(f).IsDirty && Desktop.CloseCross(f),
                     f => MessageBoxUp(f, "Achtung") && Desktop.Key(f, Desktop.Enter));
             }
-            Assert.Equal(new[] { "1 Name 1", "a b", "c d" }, DbAccessTests.Texts(table));
+            Assert.Equal(new[] { "1 Name 1", "a b", "c d", " e" }, DbAccessTests.Texts(table));
         }
     }
 }

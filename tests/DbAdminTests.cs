@@ -74,7 +74,7 @@ namespace De.Torderel.CPWS.Framework.Utils.Tests
         }
 
         [Fact]
-        public void FailingScriptsGiveAFailedResultOrDbAccessException()
+        public void FailingScriptsGiveAFailedResult()
         {
             using (TestHost host = new TestHost())
             {
@@ -82,10 +82,10 @@ namespace De.Torderel.CPWS.Framework.Utils.Tests
                 string bad = TestHost.WriteScript(Path.Combine(host.Root, "falsch.xml"), "CREATE TABLE [A] ([Nr] int NULL)", "CREATE TABLE [A] ([Nr] int NULL)");
                 Result ensured = DBAccess.EnsureDatabase(cfg, bad, cfg.LogDir, "F.mdb");
                 Assert.False(ensured.OpSucceeded);
-                Assert.Equal("EnsureDatabase: DimitraError_ScriptFailed", ensured.ErrMsg);
+                Assert.Equal("EnsureDatabase: CreateDatabase: DimitraError_ScriptFailed", ensured.ErrMsg);
                 Assert.False(File.Exists(Path.Combine(cfg.CurrentActiveDataDir, "F.mdb")));
-                Assert.Throws<DbAccessException>(() => DBAccess.CreateDatabase(cfg, bad, cfg.LogDir, "F.mdb"));
-                Assert.Throws<DbAccessException>(() => DBAccess.TransformDatabase(cfg, Path.Combine(host.Root, "fehlt.xml"), cfg.LogDir, "F.mdb"));
+                Assert.Equal("CreateDatabase: DimitraError_ScriptFailed", DBAccess.CreateDatabase(cfg, bad, cfg.LogDir, "F.mdb").ErrMsg);
+                Assert.Equal("CreateDatabase: DimitraError_ScriptNotFound", DBAccess.TransformDatabase(cfg, Path.Combine(host.Root, "fehlt.xml"), cfg.LogDir, "F.mdb").ErrMsg);
                 Assert.False(DBAccess.CreateDatabaseSimple(cfg, "F.mdb", "falsch", host.Root).OpSucceeded);
                 Assert.False(DBAccess.EnsureDatabaseSimple(cfg, "F.mdb", "falsch", host.Root).OpSucceeded);
                 Assert.Throws<DBFunctionsException>(() => new DBFunctions(cfg, "F.mdb", "falsch", host.Root));

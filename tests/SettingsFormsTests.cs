@@ -47,6 +47,8 @@ namespace De.Torderel.CPWS.Framework.Utils.Tests
                 Form form = BuildForm("Neu", false, 0, false);
                 using (SettingsForms settings = new SettingsForms(db))
                 {
+                    // Another form's settings, closed meanwhile, leave these usable.
+                    new SettingsForms(db).Dispose();
                     List<Control> excluded = new List<Control> { form.Controls["textBox1"] };
                     Assert.True(settings.SaveControlSettings(1, form.Controls, excluded).OpSucceeded);
                 }
