@@ -1,10 +1,11 @@
 /*
  * Keeps per-form control values in a database settings table. The constructor reads the whole
- * table once into a data set, which each instance keeps with its adapter. LoadControlSettings takes the rows of one form number and writes each stored value into
- * the control that the row's dot-separated key names, finding it by walking the control tree from
- * the given collection. SaveControlSettings goes the other way: it builds the path of every leaf
- * control, changes the matching row or adds a new one, and passes data set and adapter to
- * UpdateTable to write the changes back.
+ * table once into a data set, which each instance keeps with its adapter. LoadControlSettings
+ * takes the rows of one form number and writes each stored value into the control that the row's
+ * dot-separated key names, finding it by walking the control tree from the given collection.
+ * SaveControlSettings goes the other way: it builds the path of every leaf control, changes the
+ * matching row or adds a new one, and passes data set and adapter to UpdateTable to write the
+ * changes back.
  */
 using System;
 using System.Collections.Generic;
