@@ -32,7 +32,6 @@ namespace De.Torderel.CPWS.Framework.Utils
             // marks success.
             Result fResult = new Result(false, string.Empty);
             StreamWriter sw = null;
-            int i = 0;
             try
             {
                 // Creates the file or overwrites an existing one, writing UTF-8 text; a bad path
@@ -59,7 +58,6 @@ namespace De.Torderel.CPWS.Framework.Utils
                         sw.Write(";");
                     }
                     sw.WriteLine();
-                    i++;
                 }
                 // Success is flagged only after Close has flushed the buffered text to disk, so a
                 // failure while flushing still gives a failed Result.
@@ -91,7 +89,6 @@ namespace De.Torderel.CPWS.Framework.Utils
         {
             Result fResult = new Result(false, string.Empty);
             StreamWriter sw = null;
-            int i = 0;
             try
             {
                 sw = new StreamWriter(strFilePath);
@@ -115,7 +112,6 @@ namespace De.Torderel.CPWS.Framework.Utils
                         }
                     }
                     sw.WriteLine();
-                    i++;
                 }
                 sw.Close();
                 sw.Dispose();
@@ -141,7 +137,6 @@ namespace De.Torderel.CPWS.Framework.Utils
         {
             Result fResult = new Result(false, string.Empty);
             StreamWriter sw = null;
-            int i = 0;
             try
             {
                 sw = new StreamWriter(strFilePath);
@@ -159,7 +154,6 @@ namespace De.Torderel.CPWS.Framework.Utils
                 // Ends the header line before the data rows start; a table without columns gives
                 // an empty first line.
                 sw.WriteLine();
-                i++;
 
                 foreach (DataRow dr in dtData.Rows)
                 {
@@ -172,7 +166,6 @@ namespace De.Torderel.CPWS.Framework.Utils
                         sw.Write(";");
                     }
                     sw.WriteLine();
-                    i++;
                 }
                 sw.Close();
                 sw.Dispose();
@@ -199,7 +192,6 @@ namespace De.Torderel.CPWS.Framework.Utils
         {
             Result fResult = new Result(false, string.Empty);
             StreamWriter sw = null;
-            int i = 0;
             try
             {
                 sw = new StreamWriter(strFilePath);
@@ -218,7 +210,6 @@ namespace De.Torderel.CPWS.Framework.Utils
                     }
                 }
                 sw.WriteLine();
-                i++;
 
                 foreach (DataRow dr in dtData.Rows)
                 {
@@ -234,7 +225,6 @@ namespace De.Torderel.CPWS.Framework.Utils
                         }
                     }
                     sw.WriteLine();
-                    i++;
                 }
                 sw.Close();
                 sw.Dispose();

@@ -202,13 +202,11 @@ namespace De.Torderel.CPWS.Framework.Utils
         {
             try
             {
-                string res = GetCustomProperty(propName);
-                return res;
+                return GetCustomProperty(propName);
             }
             catch
             {
-                string res = GetAdminProperty(propName);
-                return res;
+                return GetAdminProperty(propName);
             }
         }
         /// <summary>

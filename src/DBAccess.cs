@@ -463,7 +463,6 @@ namespace De.Torderel.CPWS.Framework.Utils
                 // Only the configuration directory is used below: it locates the fixed XML control
                 // file the setup tool runs.
                 string confPath = cfg.KonfigDir;
-                string logPath = cfg.LogDir;
                 string dimistdXmlFullPathName = System.IO.Path.Combine(confPath, "dimistd.xml");
                 // The tool object is shared through Globals. Properties not set here, such as
                 // DisableCancel or MinimizeWindow, keep whatever the last create or transform call
@@ -576,8 +575,7 @@ namespace De.Torderel.CPWS.Framework.Utils
         {
             // Marked obsolete as an error, so calls to this overload do not compile; it does
             // nothing and returns a failed Result.
-            Result ret = new Result(false, string.Empty);
-            return ret;
+            return new Result(false, string.Empty);
         }
 
         public static Result TransformDatabase(ConfigDBNet configOfProgToTransformDB, string strScriptFile, string strLogDir, string strDBName)

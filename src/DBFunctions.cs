@@ -157,8 +157,7 @@ namespace De.Torderel.CPWS.Framework.Utils
 
         /// <summary>
         /// Reuses a connection already registered under strKey in Globals.ConnectionManager instead
-        /// of creating one. The stored object is cast to the connection interface, so an object of
-        /// another type fails with an InvalidCastException, which is logged and wrapped.
+        /// of creating one.
         /// </summary>
         public DBFunctions( string strKey )
 		{
@@ -168,7 +167,7 @@ namespace De.Torderel.CPWS.Framework.Utils
 			{
 				// The manager's connection becomes owned by this instance for disposal: Dispose on
 				// this object disposes the shared connection as well.
-				_con = ( global::Torderel.Framework.Data.ITorderelSqlConnection ) Globals.ConnectionManager.Get( strKey );
+				_con = Globals.ConnectionManager.Get( strKey );
                 OpResult = OpenConnection();
 				if ( ! OpResult.OpSucceeded )
 				{

@@ -2432,7 +2432,6 @@ namespace De.Torderel.CPWS.Framework.Utils
         /// <param name="strTableName">Name of the table.</param>
         public static string GetSaveTableName(string strTableName)
         {
-            string result;
             string[] arrTableName = strTableName.Split('.');
             string strKey = "[";
 
@@ -2441,9 +2440,8 @@ namespace De.Torderel.CPWS.Framework.Utils
                 strKey = strKey + GetEscapedName(arrTableName[i]) + "].[";
             }
             strKey = strKey.Substring(0, strKey.Length - 2);
-            result = strKey;
 
-            return result;
+            return strKey;
         }
         /// <summary>
         /// Gets the name of the table in brackets.
@@ -2451,8 +2449,6 @@ namespace De.Torderel.CPWS.Framework.Utils
         /// <param name="strTableName">Name of the table.</param>
         public static string GetTableName(string strTableName)
         {
-            string result;
-
             string[] arrTableName = strTableName.Split('.');
             string strKey = "";
 
@@ -2461,9 +2457,8 @@ namespace De.Torderel.CPWS.Framework.Utils
                 strKey += string.Format("[{0}].", GetEscapedName(arrTableName[i]));
             }
             strKey = strKey.Substring(0, strKey.Length - 1);
-            result = strKey;
 
-            return result;
+            return strKey;
         }
         /// <summary>
         /// Gets the data dictionary SQL.
@@ -2717,9 +2712,7 @@ namespace De.Torderel.CPWS.Framework.Utils
         /// <param name="dData">The data.</param>
         public static string GetDecimalSQL(decimal dData)
         {
-            string str = string.Format(CultureInfo.InvariantCulture, "{0:G}", dData);
-
-            return str;
+            return string.Format(CultureInfo.InvariantCulture, "{0:G}", dData);
         }
         /// <summary>
         /// Gets the date SQL.
