@@ -40,19 +40,19 @@ namespace De.Torderel.CPWS.Framework.Utils
     {
       // For abc;de from position 0, the separator is found at 3, abc is returned and the position
       // moves to 4, past the separator.
-      int idx2 = _str.IndexOf(sep, _pos);
-      int idx1 = _pos;
+      int sepPos = _str.IndexOf(sep, _pos);
+      int start = _pos;
 
-      if (idx2 < 0)
+      if (sepPos < 0)
       {
         _pos = _str.Length;
-        return _str.Substring(idx1);
+        return _str.Substring(start);
       }
 
 
-      int len = idx2 - idx1;
-      _pos = idx2 + 1;
-      return _str.Substring(idx1, len);
+      int len = sepPos - start;
+      _pos = sepPos + 1;
+      return _str.Substring(start, len);
     }
 
     /// <summary>
@@ -74,9 +74,9 @@ namespace De.Torderel.CPWS.Framework.Utils
       if (nextLen > _str.Length - _pos)
         nextLen = _str.Length - _pos;
 
-      int idx1 = _pos;
+      int start = _pos;
       _pos += nextLen;
-      return _str.Substring(idx1, nextLen);
+      return _str.Substring(start, nextLen);
     }
   }
 }

@@ -83,22 +83,22 @@ namespace De.Torderel.CPWS.Framework.Utils
       try
       {
         // The block holds every item followed by a zero byte, plus one more zero that ends the
-        // list; for items a=1 and b=2 it becomes a=1\0b=2\0\0, with nReturnedLength at 8 when the
+        // list; for items a=1 and b=2 it becomes a=1\0b=2\0\0, with nOffset at 8 when the
         // final zero is written.
         byte[] byValue = new byte[32768];
-        int nReturnedLength = 0;
+        int nOffset = 0;
         foreach (string strValue in sbItems)
         {
-          ASCIIEncoding.ASCII.GetBytes(strValue, 0, strValue.Length, byValue, nReturnedLength);
+          ASCIIEncoding.ASCII.GetBytes(strValue, 0, strValue.Length, byValue, nOffset);
 
           // Advancing by the string length works because ASCII writes one byte per character.
-          nReturnedLength += strValue.Length;
-          byValue[nReturnedLength] = 0;
-          nReturnedLength++;
+          nOffset += strValue.Length;
+          byValue[nOffset] = 0;
+          nOffset++;
         }
         // With an empty collection only this zero at index 0 is written, so the section is given
         // an empty list.
-        byValue[nReturnedLength] = 0;
+        byValue[nOffset] = 0;
 
         if (!WritePrivateProfileSection(strSection, byValue, strFilePath))
           throw new Win32Exception(Marshal.GetLastWin32Error());
